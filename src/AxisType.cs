@@ -1,0 +1,6 @@
+/// <summary>
+/// Selects which raw axis U.GetAxis reads.
+/// </summary>
+public enum AxisType {
+    HORIZONTAL, VERTICAL
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ExitMenuItem : MenuItem
+{
+	
+	public override void PerformAction ()
+	{
+		// This does nothing in the editor.
+		Application.Quit();
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Only English is defined.
+/// </summary>
+public enum Languages {
+    ENGLISH
+}
