@@ -292,7 +292,7 @@ public class RegularJump : MonoBehaviour
         m_JumpStartTime = Time.time;
         mvmt.Anim.SetTrigger("Jump");
         GameManager.instance.SFXManager.PlayEffect(
-            midair ? SFXType.MidairJump : SFXType.Jump
+            midair ? SFXType.MidAirJump : SFXType.Jump
         );
     }
 

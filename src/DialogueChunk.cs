@@ -1,0 +1,7 @@
+/// <summary>
+/// One piece of dialogue, serialized inside a <see cref="DialogueChunkList"/>.
+/// </summary>
+[System.Serializable]
+public class DialogueChunk
+{
+}
