@@ -30,6 +30,8 @@ public class Movement : MonoBehaviour
 
     private void Update()
     {
+        // A frozen player keeps no speed, so it does not slide on when it is let go.
+        if (Freeze) _gravity.SetHorizontalSpeed(0);
         if (Freeze || Time.time < _controlTime) return;
 
         float axis = U.GetAxis(AxisType.HORIZONTAL);
