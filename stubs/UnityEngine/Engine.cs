@@ -357,7 +357,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(Engine.Flags))
 				{
 					bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-					if (!serialized || f.IsInitOnly || f.IsNotSerialized || !Serializable(f.FieldType)) continue;
+					if (!serialized || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !Serializable(f.FieldType)) continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map));
 				}
 			}
