@@ -15,21 +15,16 @@ public class BounceCloud : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (IsPlayer(other)) RegularJump.instance.AddCloud(this);
+        if (PlayerTrigger.IsPlayer(other)) RegularJump.instance.AddCloud(this);
     }
 
     private void OnTriggerExit2D(Collider2D other)
     {
-        if (IsPlayer(other)) RegularJump.instance.RemoveCloud(this);
+        if (PlayerTrigger.IsPlayer(other)) RegularJump.instance.RemoveCloud(this);
     }
 
     public void OnJump()
     {
         _anim.SetTrigger("Bounce");
-    }
-
-    private static bool IsPlayer(Collider2D other)
-    {
-        return Gravity.instance != null && other.gameObject == Gravity.instance.gameObject;
     }
 }

@@ -24,7 +24,10 @@ public class PlayerTrigger : MonoBehaviour
     {
     }
 
-    private static bool IsPlayer(Collider2D other)
+    /// <summary>
+    /// True when the collider is on the player's object.
+    /// </summary>
+    public static bool IsPlayer(Collider2D other)
     {
         return Gravity.instance != null && other.gameObject == Gravity.instance.gameObject;
     }

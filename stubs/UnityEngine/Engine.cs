@@ -338,27 +338,31 @@ namespace UnityEngine
 		/// </summary>
 		internal static void Defaults(Component component)
 		{
-			for (Type t = component.GetType(); t != typeof(Component); t = t.BaseType)
+			foreach (FieldInfo f in SerializedFields(component.GetType()))
 			{
-				foreach (FieldInfo f in t.GetFields(Engine.Flags))
-				{
-					Type type = f.FieldType;
-					bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-					if (!serialized || f.IsInitOnly || f.GetValue(component) != null || !Serializable(type) || type.IsValueType || typeof(Object).IsAssignableFrom(type)) continue;
-					f.SetValue(component, type == typeof(string) ? "" : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true));
-				}
+				Type type = f.FieldType;
+				if (f.GetValue(component) != null || type.IsValueType || typeof(Object).IsAssignableFrom(type)) continue;
+				f.SetValue(component, type == typeof(string) ? "" : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true));
 			}
 		}
 
 		private static void CopyFields(object from, object to, Type type, Dictionary<Object, Object> map)
+		{
+			foreach (FieldInfo f in SerializedFields(type)) f.SetValue(to, CopyValue(f.GetValue(from), map));
+		}
+
+		/// <summary>
+		/// The fields the engine serializes: public or [SerializeField], neither readonly nor
+		/// [NonSerialized], of a serializable type; declared below Component.
+		/// </summary>
+		private static IEnumerable<FieldInfo> SerializedFields(Type type)
 		{
 			for (Type t = type; t != null && t != typeof(Component) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(Engine.Flags))
 				{
 					bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-					if (!serialized || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !Serializable(f.FieldType)) continue;
-					f.SetValue(to, CopyValue(f.GetValue(from), map));
+					if (serialized && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && Serializable(f.FieldType)) yield return f;
 				}
 			}
 		}
