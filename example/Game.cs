@@ -14,7 +14,8 @@ public static class Game
 
 	public static GameObject Player, Room1, Room2, Projectile, Map, MapMarker;
 	public static Animator LoadScreen;
-	public static Text SpeedrunText, LeaderboardTitle;
+	public static Text SpeedrunText, LeaderboardTitle, MenuTitle;
+	public static MenuManager Menu;
 	public static Text[] Ranks, Scores, Names;
 	public static SpriteRenderer HealthBar, FuelBar;
 	public static Material Material;
@@ -121,7 +122,7 @@ public static class Game
 		Add<Projectile>(Projectile, "_speed", 20f, "_damage", 1, "_radius", .2f, "_wallLayers", (LayerMask)(1 << GroundLayer), "_targetLayers", (LayerMask)(1 << EnemyLayer));
 
 		GameObject menu = Make("Menu");
-		var menuManager = menu.AddComponent<MenuManager>();
+		var menuManager = Menu = menu.AddComponent<MenuManager>();
 		var fire = Add<IntervalFire>(Player, "_player", true, "_projectile", Projectile, "_chargedProjectile", Projectile, "_origin", origin.transform,
 			"_fireInterval", .25f, "_chargeTime", 1f, "_regularColor", new Gradient(), "_chargeColor", new Gradient(), "_menuManager", menuManager);
 		BuildMenu(menu, menuManager);
@@ -191,7 +192,7 @@ public static class Game
 		var back = Item<MenuItem>("Back", "_backButton", true);
 		var items = new[] { Item<MenuItem>("Resume", "_backButton", true), Item<MenuItem>("Load Save", "_subMenuItems", new[] { slot, back }), Item<ExitMenuItem>("Exit") };
 		Engine.Set(menuManager, "_rootItems", items);
-		Engine.Set(menuManager, "_title", Label("Title", menu.transform, "MENU"));
+		Engine.Set(menuManager, "_title", MenuTitle = Label("Title", menu.transform, "MENU"));
 		Engine.Set(menuManager, "_menu", panel);
 		panel.SetActive(false);
 	}
@@ -212,10 +213,23 @@ public static class Game
 		Engine.SetKey(KeyCode.Return, held.Contains("enter"));
 	}
 
+	/// <summary>
+	/// The player's state and room, then the menu's title and selected item while it is open, and "map" while the map is shown.
+	/// </summary>
 	public static string Status()
 	{
 		Vector3 p = Gravity.instance.transform.position;
 		GameManager gm = GameManager.instance;
-		return $"time {SpeedrunText.text} pos ({p.x:F2}, {p.y:F2}) grounded {Gravity.instance.Grounded} health {HealthBar.size.x * 2} fuel {FuelBar.size.x * 2} room {(gm.m_CurrentLevel ? gm.SafeLevelName() : "-")}";
+		string status = $"time {SpeedrunText.text} pos ({p.x:F2}, {p.y:F2}) grounded {Gravity.instance.Grounded} health {HealthBar.size.x * 2} fuel {FuelBar.size.x * 2} room {(gm.m_CurrentLevel ? gm.SafeLevelName() : "-")}";
+		if (Menu.Active)
+		{
+			status += $" menu {MenuTitle.text} >";
+			foreach (Transform item in MenuTitle.transform.parent.Find("Panel"))
+			{
+				Text text = item.GetComponent<Text>();
+				if (item.gameObject.activeSelf && text.color == Color.white) status += " " + text.text;
+			}
+		}
+		return Map.activeSelf ? status + " map" : status;
 	}
 }

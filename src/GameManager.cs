@@ -610,10 +610,10 @@ public class GameManager : MonoBehaviour
         try {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
-            FileStream file = File.Open(Application.persistentDataPath + "/savedata.dat", FileMode.Open);
+            using FileStream file = File.Open(Application.persistentDataPath + "/savedata.dat", FileMode.Open);
 
-            // An empty file is treated as having no saves. This return skips the Close call below,
-            // so the stream stays open in that case.
+            // An empty file is treated as having no saves; the using declaration closes the stream
+            // on this return and when Deserialize throws.
             if (file.Length == 0)
             {
                 return;

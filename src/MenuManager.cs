@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Opens and closes the menu on the MENU button, moves between its items on the vertical axis and
-/// keeps the stack of submenus opened from them.
+/// keeps the stack of submenus opened from them, which the BACK button backs out of.
 /// </summary>
 public class MenuManager : MonoBehaviour
 {
@@ -42,6 +42,12 @@ public class MenuManager : MonoBehaviour
 
 		if (!Active)
 			return;
+
+		if (U.GetButtonDown (ButtonType.BACK, true))
+		{
+			BackOutOfMenu ();
+			return;
+		}
 
 		var axis = U.GetAxis (AxisType.VERTICAL);
 		// As in MenuItem, the stick has to return within 0.25 before another move is accepted.

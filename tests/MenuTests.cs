@@ -43,6 +43,14 @@ public class MenuTests : World
 		Push("jump");
 		Assert.Equal("MENU", title.text);
 		Assert.Equal(Color.white, Colour("Load Save"));
+		Push("enter");
+		Push("back");
+		Assert.Equal("MENU", title.text);
+		Assert.Equal(Color.white, Colour("Load Save"));
+		Push("back");
+		Assert.False(menu.Active || panel.gameObject.activeSelf);
+		Push("menu");
+		Push("down");
 
 		Settings.instance.tempSaveSlot = 1;
 		Push("enter");

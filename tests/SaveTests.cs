@@ -54,5 +54,14 @@ public class SaveTests : World
 		Gm.Load();
 		Assert.True(Gm.UnlockedDoors.HasElement("Door__5,1"));
 		Assert.True(Gm.GetSaveFileTime(0) > 0);
+		Gm.Save();
+		Restart();
+		Assert.True(Gm.UnlockedDoors.HasElement("Door__5,1"));
+
+		File.Create(Application.persistentDataPath + "/savedata.dat").Close();
+		Restart();
+		Gm.UnlockedDoors.AddElementWithCheck("Door__6,1");
+		Restart();
+		Assert.True(Gm.UnlockedDoors.HasElement("Door__6,1"));
 	}
 }
