@@ -5,7 +5,6 @@ using Xunit;
 public class EnemyTests : World
 {
 	private static readonly LayerMask Ground = 1 << Game.GroundLayer;
-	private static GameManager Gm => GameManager.instance;
 
 	private static int Sounds(SFXType type) => Gm.SFXManager.GetComponent<AudioSource>().OneShots.Count(s => s.clip.name == type.ToString());
 
@@ -70,8 +69,8 @@ public class EnemyTests : World
 		Assert.Equal(1, Sounds(SFXType.EnemyDeath));
 		Assert.NotNull(Gm.m_CurrentLevel.transform.Find("Orb(Clone)"));
 		Gm.EndGame();
-		Assert.False(MenuTests.Achieved("Pacifist"));
-		Assert.True(MenuTests.Achieved("NoDeaths"));
+		Assert.False(Achieved("Pacifist"));
+		Assert.True(Achieved("NoDeaths"));
 	}
 
 	[Fact]

@@ -1,19 +1,10 @@
 using System.Linq;
-using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class MenuTests : World
 {
-	private static GameManager Gm => GameManager.instance;
-
-	internal static bool Achieved(string name)
-	{
-		SteamUserStats.GetAchievement(name, out bool achieved);
-		return achieved;
-	}
-
 	private static void Push(string input)
 	{
 		Run(.1f, input);

@@ -5,7 +5,6 @@ using Xunit;
 
 public class PlayerTests : World
 {
-	private static GameManager Gm => GameManager.instance;
 	private static List<(AudioClip clip, float volume)> Sounds => Gm.GetComponent<AudioSource>().OneShots;
 	private static float HealthShown => Game.HealthBar.size.x * 2;
 	private static float FuelShown => Game.FuelBar.size.x * 2;

@@ -1,11 +1,9 @@
 using System.Linq;
-using Steamworks;
 using UnityEngine;
 using Xunit;
 
 public class RoomTests : World
 {
-	private static GameManager Gm => GameManager.instance;
 	private static Transform Room => Gm.m_CurrentLevel.transform;
 	private static Vector3 Camera => CameraFollow.instance.transform.position;
 
@@ -18,8 +16,6 @@ public class RoomTests : World
 		for (int i = 0; i < 300 && !Gm.LevelTransitioning; i++) Engine.Step();
 		Run(1);
 	}
-
-	private static bool Achieved(string name) => SteamUserStats.GetAchievement(name, out bool achieved) && achieved;
 
 	private static Trinket PlaceTrinket()
 	{

@@ -6,8 +6,6 @@ using Xunit;
 
 public class SaveTests : World
 {
-	private static GameManager Gm => GameManager.instance;
-
 	[Fact]
 	public void ProgressComesBackOnTheNextStartInItsOwnSlot()
 	{

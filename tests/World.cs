@@ -43,7 +43,11 @@ public abstract class World
 		Run(.5f);
 	}
 
+	protected static GameManager Gm => GameManager.instance;
+
 	protected static Vector3 PlayerPos => Gravity.instance.transform.position;
+
+	protected static bool Achieved(string name) => SteamUserStats.GetAchievement(name, out bool achieved) && achieved;
 
 	protected static T Field<T>(object target, string name)
 	{
