@@ -5,12 +5,6 @@ using Xunit;
 
 public class LeaderboardTests : World
 {
-	private static void Push(string direction)
-	{
-		Run(.1f, direction);
-		Run(.1f);
-	}
-
 	[Fact]
 	public void EndGameUploadsTheBestTimeAndTheAxisCyclesTheViews()
 	{

@@ -5,12 +5,6 @@ using Xunit;
 
 public class MenuTests : World
 {
-	private static void Push(string input)
-	{
-		Run(.1f, input);
-		Run(.1f);
-	}
-
 	[Fact]
 	public void TheMenuOpensMovesIntoLoadSaveAndBackReloadsTheChosenSlotAndExitQuits()
 	{

@@ -33,6 +33,15 @@ public abstract class World
 	}
 
 	/// <summary>
+	/// Presses the input for a tenth of a second and releases it for another.
+	/// </summary>
+	protected static void Push(string input)
+	{
+		Run(.1f, input);
+		Run(.1f);
+	}
+
+	/// <summary>
 	/// Ends this start and begins another on the same save folder, as a new launch would.
 	/// </summary>
 	protected static void Restart()
