@@ -55,9 +55,9 @@ public class EnemyHitbox : MonoBehaviour
 
             _timeObstacleDamaged = Time.time;
             // The damage direction is the opposite of this object's world x scale, so a sprite
-            // facing right (scale +1) is knocked left (-1). Hitstop is always off for obstacle
-            // damage.
-            TakeDamage(_obstacleDamage, -transform.lossyScale.x,false);
+            // facing right (scale +1) is knocked left (-1). Hitstop and drops are always off for
+            // obstacle damage.
+            TakeDamage(_obstacleDamage, -transform.lossyScale.x,false,false);
         }
     }
 

@@ -198,8 +198,8 @@ public class EnemyWander : MonoBehaviour
     {
         //If we are paused just move by the animation speed and return
         if (m_Pause){
-            // While paused, horizontal motion comes only from animation events via
-            // _animationSpeed, and vertical velocity is kept so gravity still applies.
+            // While paused, horizontal motion comes only from _animationSpeed (animation events or
+            // a partial stop's carried speed), and vertical velocity is kept so gravity still applies.
             rb.velocity = new Vector3(_animationSpeed, rb.velocity.y);
             return;
         }
@@ -412,10 +412,10 @@ public class EnemyWander : MonoBehaviour
         m_SpeedScale *= -1;
         m_MovingLeft = !m_MovingLeft;
 
-        //If this is a pursuer then invert the direction
+        //If this is a pursuer then invert the horizontal direction
         if (wallFlip == true)
         {
-            _movingDirection *= Vector2.left;
+            _movingDirection.x = -_movingDirection.x;
         }
 
 
@@ -446,7 +446,8 @@ public class EnemyWander : MonoBehaviour
         // 0 becomes (2, 0).
         currentVelocity = fullStop ? Vector3.zero : new Vector3(currentVelocity.x * _carryXMomentumOnStop, currentVelocity.y * _carryYMomentumOnStop);
         rb.velocity = currentVelocity;
-        SetRelativeSpeed(0);
+        // The paused Update keeps the carried x speed until an animation event sets another.
+        _animationSpeed = currentVelocity.x;
         m_Pause = true;
     }
 

@@ -19,9 +19,8 @@ public static class Extensions
     /// <param name="deadZone">Dead Zone to 0</param>
     public static float Sign(this float value, float deadZone = 0.0f)
     {
-        // Inside the dead zone the raw value is returned, not 0, so 0.05 with a zone of 0.1 stays
-        // 0.05.
-        return Mathf.Abs(value) > deadZone ? Mathf.Sign(value) : value;
+        // Inside the dead zone 0 is returned, so 0.05 with a zone of 0.1 gives 0.
+        return Mathf.Abs(value) > deadZone ? Mathf.Sign(value) : 0;
     }
 
     /// <summary>
@@ -156,9 +155,10 @@ public static class Extensions
     /// <param name="pos">The position to check</param>
     /// <param name="box">The BoxCollider2D to check it with</param>
     public static bool IsInAABB(this Vector3 pos, BoxCollider2D box){
-        var origin = box.transform.position;
-        var corner = box.size;
-        // Uses the transform position and collider size only, ignoring offset, rotation and scale.
+        var scale = box.transform.lossyScale;
+        var origin = box.transform.position + new Vector3(box.offset.x * scale.x, box.offset.y * scale.y);
+        var corner = new Vector2(box.size.x * Mathf.Abs(scale.x), box.size.y * Mathf.Abs(scale.y));
+        // Uses the collider's offset and size under the transform's scale, ignoring rotation.
         // Points on the edge count as outside.
         return pos.x > origin.x - corner.x / 2f && pos.x < origin.x + corner.x / 2
             && pos.y > origin.y - corner.y / 2f && pos.y < origin.y + corner.y / 2;
@@ -169,18 +169,21 @@ public static class Extensions
         var asString = input.ToString();
         while (asString.Length < count)
         {
-            // A negative number gets zeros before its minus sign, e.g. -5 with count 3 gives
-            // "0-5".
-            asString = "0" + asString;
+            // A negative number gets its zeros after the minus sign, e.g. -5 with count 3 gives
+            // "-05".
+            asString = input < 0 ? "-0" + asString.Substring(1) : "0" + asString;
         }
 
         return asString;
     }
 
     public static int Int32SafeValue(this long input){
-        // Only the upper bound is clamped; a value below Int32.MinValue wraps when cast.
+        // Values outside the Int32 range are clamped to its bounds.
         if(input > Int32.MaxValue){
             return Int32.MaxValue;
+        }
+        if(input < Int32.MinValue){
+            return Int32.MinValue;
         }
         return (int) input;
     }

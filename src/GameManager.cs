@@ -160,6 +160,7 @@ public class GameManager : MonoBehaviour
         if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         // The inspector starting position is kept so that SetMapRoom can put every new room's

@@ -461,9 +461,9 @@ public class Gravity : MonoBehaviour
 		hit = Physics2D.Raycast(transform.position + Vector3.down * m_HalfBounds.y, Vector3.up, m_HalfBounds.y * 2, m_SolidLayers);
 		if (hit && !Physics2D.OverlapCircle(transform.position + Vector3.down * m_HalfBounds.y, .01f, m_SolidLayers)) transform.position += Vector3.down * (m_HalfBounds.y * 2 - hit.distance);
 
-		hit = Physics2D.BoxCast(transform.position, new Vector2(.01f, m_HalfBounds.y * 2), 0, Vector3.left, m_HalfBounds.x, m_SolidLayers);
+		hit = Physics2D.BoxCast(transform.position + Vector3.left * m_HalfBounds.x, new Vector2(.01f, m_HalfBounds.y * 2), 0, Vector3.right, m_HalfBounds.x * 2, m_SolidLayers);
 		if (hit && !Physics2D.OverlapBox(transform.position + Vector3.left * m_HalfBounds.x, new Vector2(.01f, m_HalfBounds.y * 2), 0, m_SolidLayers)) transform.position += Vector3.left * (m_HalfBounds.x * 2 - hit.distance);
-		hit = Physics2D.BoxCast(transform.position, new Vector2(.01f, m_HalfBounds.y * 2), 0, Vector3.right, m_HalfBounds.x, m_SolidLayers);
+		hit = Physics2D.BoxCast(transform.position + Vector3.right * m_HalfBounds.x, new Vector2(.01f, m_HalfBounds.y * 2), 0, Vector3.left, m_HalfBounds.x * 2, m_SolidLayers);
 		if (hit && !Physics2D.OverlapBox(transform.position + Vector3.right * m_HalfBounds.x, new Vector2(.01f, m_HalfBounds.y * 2), 0, m_SolidLayers)) transform.position += Vector3.right * (m_HalfBounds.x * 2 - hit.distance);
 
 	}

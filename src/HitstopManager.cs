@@ -49,7 +49,7 @@ public class HitstopManager : MonoBehaviour
     {
         if(player) _playerHitstopped = true;
         else _enemyHitStopped = true;
-        Time.timeScale = slowTo;
+        if (player || !_playerHitstopped) Time.timeScale = slowTo;
         // Realtime wait, because scaled time is itself slowed here and a scaled wait would last
         // longer.
         yield return new WaitForSecondsRealtime(duration);

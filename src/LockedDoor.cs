@@ -52,6 +52,9 @@ public class LockedDoor : MonoBehaviour
 		{
 			Destroy (o);
 		}
+		if (loaded)
+			foreach (GameObject o in _toDeleteIfUnlocked)
+				Destroy (o);
 	}
 	
 	public void BeginDoorLock()

@@ -48,7 +48,8 @@ public class Trinket : PlayerTrigger
 
     protected override void OnPlayerEnter()
     {
-        Activate(false);
+        if (!triggered)
+            Activate(false);
     }
 
     private void Activate(bool loaded)

@@ -33,7 +33,7 @@ public class EffectsTests : World
 		Assert.Equal(.1f, Time.timeScale);
 		Run(1 / 60f);
 		hitstop.EnemyHitstop();
-		Assert.Equal(.2f, Time.timeScale);
+		Assert.Equal(.1f, Time.timeScale);
 		Run(4 / 60f);
 		Assert.Equal(.1f, Time.timeScale);
 		Run(.1f);

@@ -132,14 +132,16 @@ public class EnemyTests : World
 	}
 
 	[Fact]
-	public void AnEnemyOnSpikesTakesDamageOncePerIFrameTime()
+	public void AnEnemyOnSpikesTakesDamageOncePerIFrameTimeAndDiesWithoutItsDrop()
 	{
 		Game.Box(Game.Make("Spikes", Gm.m_CurrentLevel.transform, 10, 1, Game.HazardLayer), 1, 1);
 		GameObject enemy = Enemy(10, 1, 2);
+		Engine.Set(enemy.GetComponent<EnemyAI>(), "_drop", Engine.MakePrefab(new GameObject("Orb")));
 		Run(.3f);
 		Assert.False(enemy == null);
 		Run(.3f);
 		Assert.True(enemy == null);
+		Assert.Null(Gm.m_CurrentLevel.transform.Find("Orb(Clone)"));
 	}
 
 	[Fact]

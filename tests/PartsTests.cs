@@ -75,7 +75,7 @@ public class PartsTests : World
 		Assert.Equal(2, 0.AddLooped(-1, 3));
 		Assert.Equal(0, 2.AddLooped(1, 3));
 		Assert.Equal(int.MaxValue, (3L << 40).Int32SafeValue());
-		Assert.Equal(.05f, .05f.Sign(.1f));
+		Assert.Equal(0, .05f.Sign(.1f));
 		Assert.Equal(-1, (-.3f).SignWithDefault(5));
 		Assert.Equal(5, .15f.SignWithDefault(5));
 	}

@@ -76,6 +76,11 @@ public class PlayerTests : World
 		Assert.False(sprite.enabled);
 		Run(1.6f);
 		Assert.True(sprite.enabled && braking.GetComponent<BoxCollider2D>().enabled);
+
+		Teleport(3, 4);
+		Place(3.7f, 4, 1, 3, Game.GroundLayer);
+		Gravity.instance.PushOutOfColliders();
+		Assert.Equal(2.8f, PlayerPos.x, 2);
 	}
 
 	[Fact]

@@ -30,7 +30,8 @@ public class RoomTests : World
 		GameObject go = Game.Make("Door", Room, x, 1.5f);
 		Game.Make("Bars", go.transform);
 		go.AddComponent<Animator>();
-		return Game.Add<LockedDoor>(go, "_toDeleteWhenUnlocked", new[] { go.transform.Find("Bars").gameObject }, "_eventBasedDoor", eventBased);
+		return Game.Add<LockedDoor>(go, "_toDeleteWhenUnlocked", new[] { go.transform.Find("Bars").gameObject },
+			"_toDeleteIfUnlocked", new[] { Game.Make("Lever", go.transform) }, "_eventBasedDoor", eventBased);
 	}
 
 	private static string[] Triggers(Component c) => c.GetComponent<Animator>().Triggers.ToArray();
@@ -84,6 +85,9 @@ public class RoomTests : World
 		Assert.True(Achieved("Upgrade"));
 		Assert.Contains("Triggered", Triggers(trinket));
 		Assert.Contains(Gm.GetComponent<AudioSource>().OneShots, s => s.clip.name == "TrinketCollect");
+		Run(.8f, "left");
+		Run(.4f, "right");
+		Assert.Equal(2, Game.HealthBar.size.x);
 
 		Restart();
 		Assert.False(U.Can(Ability.Hover));
@@ -109,7 +113,7 @@ public class RoomTests : World
 		door = PlaceDoor(10);
 		Run(.1f);
 		Assert.Equal(new[] { "Open" }, Triggers(door));
-		Assert.True(door.transform.Find("Bars") == null);
+		Assert.True(door.transform.Find("Bars") == null && door.transform.Find("Lever") == null);
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -13,5 +14,27 @@ public class StartTests : World
 		Assert.Equal("Room1", GameManager.instance.SafeLevelName());
 		Assert.Equal("0:00:02", Game.SpeedrunText.text);
 		Assert.StartsWith("time 0:00:02 pos (3.00, 1.00) grounded True health 3 fuel 1 room Room1", Game.Status());
+	}
+
+	[Fact]
+	public void ASecondGameManagerMadeDuringAFrameRemovesItselfAndTimeRunsOn()
+	{
+		Game.Add<OnUpdate>(Game.Player, "Action", (Action)(() => new GameObject("Second").AddComponent<GameManager>()));
+		Run(1);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	/// <summary>
+	/// Runs its action in its first Update, as a script of the scene would.
+	/// </summary>
+	private class OnUpdate : MonoBehaviour
+	{
+		public Action Action;
+
+		private void Update()
+		{
+			Action?.Invoke();
+			Action = null;
+		}
 	}
 }
