@@ -157,11 +157,11 @@ public static class Extensions
     public static bool IsInAABB(this Vector3 pos, BoxCollider2D box){
         var scale = box.transform.lossyScale;
         var origin = box.transform.position + new Vector3(box.offset.x * scale.x, box.offset.y * scale.y);
-        var corner = new Vector2(box.size.x * Mathf.Abs(scale.x), box.size.y * Mathf.Abs(scale.y));
+        var size = new Vector2(box.size.x * Mathf.Abs(scale.x), box.size.y * Mathf.Abs(scale.y));
         // Uses the collider's offset and size under the transform's scale, ignoring rotation.
         // Points on the edge count as outside.
-        return pos.x > origin.x - corner.x / 2f && pos.x < origin.x + corner.x / 2
-            && pos.y > origin.y - corner.y / 2f && pos.y < origin.y + corner.y / 2;
+        return pos.x > origin.x - size.x / 2f && pos.x < origin.x + size.x / 2
+            && pos.y > origin.y - size.y / 2f && pos.y < origin.y + size.y / 2;
     }
 
     public static string ToZeroFilledString(this int input, int count)

@@ -56,7 +56,7 @@ public class GameManager : MonoBehaviour
     private GameObject _mapMarker, _mapDeathMarker;
     
     private bool _mapActive;
-    private List<string> _roomssVisited = new List<string>();
+    private List<string> _roomsVisited = new List<string>();
     private string _currentRoomName;
     [SerializeField] 
     private SpriteRenderer _currentRoomSprite;
@@ -428,8 +428,8 @@ public class GameManager : MonoBehaviour
         SetCheckpoint(_defaultStartingPos);
         
         
-        if (!_roomssVisited.Contains(roomName)) {
-            _roomssVisited.Add(roomName);
+        if (!_roomsVisited.Contains(roomName)) {
+            _roomsVisited.Add(roomName);
         }
         
         
@@ -764,13 +764,13 @@ public class GameManager : MonoBehaviour
     private int CompletionPercentage(int i) {
         // _bossTotal starts at 4, so the divisor is never zero even when no trinkets or doors have
         // been registered.
-        int mistotal = _bossTotal + _trinketTotal + _doorTotal;
+        int total = _bossTotal + _trinketTotal + _doorTotal;
 
         // Percentage is integer division over bosses plus registered trinkets and doors, e.g. (3
         // bosses + 10 trinkets + 12 doors) * 100 / (4 + 15 + 20) = 2500 / 39 = 64. Totals come
         // from the Increment calls made this session, so the same slot can report a different
         // value before those run.
-        return (GetBossKilledCount(i) + _saveDatas[i].Trinkets.Count + _saveDatas[i].Doors.Count) * 100 / mistotal;
+        return (GetBossKilledCount(i) + _saveDatas[i].Trinkets.Count + _saveDatas[i].Doors.Count) * 100 / total;
     } 
 
     /** Gives a count of boss enemies in the returned data */

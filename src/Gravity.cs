@@ -69,7 +69,7 @@ public class Gravity : MonoBehaviour
 	float _hitTime;
 	[SerializeField] float _hitstunTime;
 	[SerializeField] float _hitstunKnockBack;
-	float _hitStumTimeEffective;
+	float _hitstunTimeEffective;
 	float _hitstunKnockBackSigned;
 	bool _previewingRoom;
 	
@@ -353,7 +353,7 @@ public class Gravity : MonoBehaviour
 		{
 			// factor goes from 0 to 1 over the knockback time. Example: time 0.4 s, 0.1 s after
 			// the hit gives 0.25, so speed is 75% of the knockback force.
-			float factor = Mathf.InverseLerp(_hitTime, _hitTime + _hitStumTimeEffective, Time.time);
+			float factor = Mathf.InverseLerp(_hitTime, _hitTime + _hitstunTimeEffective, Time.time);
 			m_VelocityH = Mathf.Lerp(_hitstunKnockBackSigned, 0, factor);
 			if (factor >= 1) _hitstun = false;
 		}
@@ -414,7 +414,7 @@ public class Gravity : MonoBehaviour
 		else return 100;
 	}
 
-	float CastRays(out RaycastHit2D iHit, out RaycastHit2D jHit, Vector2 castDirection, Vector3 castOrigin1, Vector3 castOrigin2, float distance, LayerMask layers, bool yo)
+	float CastRays(out RaycastHit2D iHit, out RaycastHit2D jHit, Vector2 castDirection, Vector3 castOrigin1, Vector3 castOrigin2, float distance, LayerMask layers, bool drawDebugRays)
 	{
 		iHit = Physics2D.Raycast(transform.position + castOrigin1, castDirection, distance + m_Inset, layers);
 		jHit = Physics2D.Raycast(transform.position + castOrigin2, castDirection, distance + m_Inset, layers);
@@ -532,7 +532,7 @@ public class Gravity : MonoBehaviour
 	{
 		_hitstun = true;
 		_hitTime = Time.time;
-		_hitStumTimeEffective = time;
+		_hitstunTimeEffective = time;
 		_hitstunKnockBackSigned = force * sign;
 	}
 

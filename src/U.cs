@@ -24,14 +24,14 @@ public class U {
         // that shows dialogue, so we must know to not actually honor this when time is halted
         if(!ignoreTimescale && Time.timeScale < 0.01f) return false; 
 
-        var sfx = Settings.instance.ButtonSuffix;
+        var suffix = Settings.instance.ButtonSuffix;
         switch(button) {
-            case ButtonType.JUMP: return Input.GetButtonDown("Jump " + sfx);
-            case ButtonType.HOVER: return Input.GetButtonDown("Hover " + sfx);
-            case ButtonType.BACK: return Input.GetButtonDown("Back " + sfx);
-            case ButtonType.MAP: return Input.GetButtonDown("Map " + sfx);
-            case ButtonType.FIRE: return Input.GetButtonDown("Fire " + sfx);
-            case ButtonType.MENU: return Input.GetButtonDown("Menu " + sfx);
+            case ButtonType.JUMP: return Input.GetButtonDown("Jump " + suffix);
+            case ButtonType.HOVER: return Input.GetButtonDown("Hover " + suffix);
+            case ButtonType.BACK: return Input.GetButtonDown("Back " + suffix);
+            case ButtonType.MAP: return Input.GetButtonDown("Map " + suffix);
+            case ButtonType.FIRE: return Input.GetButtonDown("Fire " + suffix);
+            case ButtonType.MENU: return Input.GetButtonDown("Menu " + suffix);
             default: return false;
         }
     }
@@ -45,14 +45,14 @@ public class U {
         // that shows dialogue, so we must know to not actually honor this when time is halted
         if(!ignoreTimescale && Time.timeScale < 0.01f) return false;
 
-        var sfx = Settings.instance.ButtonSuffix;
+        var suffix = Settings.instance.ButtonSuffix;
         switch(button) {
-            case ButtonType.JUMP: return Input.GetButton("Jump " + sfx);
-            case ButtonType.HOVER: return Input.GetButton("Hover " + sfx);
-            case ButtonType.BACK: return Input.GetButton("Back " + sfx);
-            case ButtonType.MAP: return Input.GetButton("Map " + sfx);
-            case ButtonType.FIRE: return Input.GetButton("Fire " + sfx);
-            case ButtonType.MENU: return Input.GetButton("Menu " + sfx);
+            case ButtonType.JUMP: return Input.GetButton("Jump " + suffix);
+            case ButtonType.HOVER: return Input.GetButton("Hover " + suffix);
+            case ButtonType.BACK: return Input.GetButton("Back " + suffix);
+            case ButtonType.MAP: return Input.GetButton("Map " + suffix);
+            case ButtonType.FIRE: return Input.GetButton("Fire " + suffix);
+            case ButtonType.MENU: return Input.GetButton("Menu " + suffix);
             default: return false;
         }
     }
@@ -66,14 +66,14 @@ public class U {
         // that shows dialogue, so we must know to not actually honor this when time is halted
         if(!ignoreTimescale && Time.timeScale < 0.01f) return false;
 
-        var sfx = Settings.instance.ButtonSuffix;
+        var suffix = Settings.instance.ButtonSuffix;
         switch(button) {
-            case ButtonType.JUMP: return Input.GetButtonUp("Jump " + sfx);
-            case ButtonType.HOVER: return Input.GetButtonUp("Hover " + sfx);
-            case ButtonType.BACK: return Input.GetButtonUp("Back " + sfx);
-            case ButtonType.MAP: return Input.GetButtonUp("Map " + sfx);
-            case ButtonType.FIRE: return Input.GetButtonUp("Fire " + sfx);
-            case ButtonType.MENU: return Input.GetButtonUp("Menu " + sfx);
+            case ButtonType.JUMP: return Input.GetButtonUp("Jump " + suffix);
+            case ButtonType.HOVER: return Input.GetButtonUp("Hover " + suffix);
+            case ButtonType.BACK: return Input.GetButtonUp("Back " + suffix);
+            case ButtonType.MAP: return Input.GetButtonUp("Map " + suffix);
+            case ButtonType.FIRE: return Input.GetButtonUp("Fire " + suffix);
+            case ButtonType.MENU: return Input.GetButtonUp("Menu " + suffix);
             default: return false;
         }
     }
@@ -83,10 +83,10 @@ public class U {
     /// check ignores time scale, so the axis still reads while time is halted.
     /// </summary>
     public static float GetAxis(AxisType axis) {
-        var sfx = Settings.instance.AxisSuffix;
+        var suffix = Settings.instance.AxisSuffix;
         switch(axis) {
-            case AxisType.HORIZONTAL: return Input.GetAxisRaw("Horizontal " + sfx);
-            case AxisType.VERTICAL: return Input.GetAxisRaw("Vertical " + sfx);
+            case AxisType.HORIZONTAL: return Input.GetAxisRaw("Horizontal " + suffix);
+            case AxisType.VERTICAL: return Input.GetAxisRaw("Vertical " + suffix);
             default: return 0f;
         }
     }
