@@ -259,7 +259,7 @@ public class EnemyWander : MonoBehaviour
             if (_momentum)
             {
                 //Move with Momentum
-                rb.AddForce((Vector2)_movingDirection * m_Speed);
+                rb.AddForce(_movingDirection * m_Speed);
                 // AddForce is applied every Update rather than per physics step, so the speed cap
                 // is what bounds acceleration.
                 if (rb.velocity.magnitude > _maxSpeed)

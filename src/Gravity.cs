@@ -189,11 +189,10 @@ public class Gravity : MonoBehaviour
 				// nothing is hit.
 				if (m_PerFrameVelocity < 0 && m_GroundDistance < Mathf.Abs(m_PerFrameVelocity))
 				{
-					Transform t = transform;
-					t.position += Vector3.down * m_GroundDistance;
+					transform.position += Vector3.down * m_GroundDistance;
 					// Only landings from falling record this position; resting with zero velocity
 					// does not update it.
-					_lastGroundedPos = t.position;
+					_lastGroundedPos = transform.position;
 
 					m_Velocity = 0;
 					m_Grounded = true;

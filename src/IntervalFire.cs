@@ -112,7 +112,7 @@ public class IntervalFire : MonoBehaviour
 
 	private void Fire (bool changeParent = false)
 	{
-		GameObject projectile = (GameObject)Instantiate (_chargeShot ? _chargedProjectile : _projectile, _origin.position, _origin.rotation);
+		GameObject projectile = Instantiate (_chargeShot ? _chargedProjectile : _projectile, _origin.position, _origin.rotation);
 		Projectile proj = projectile.GetComponent<Projectile> ();
 		if (proj != null)
 			proj.SetDirection(_origin.up);
@@ -125,7 +125,7 @@ public class IntervalFire : MonoBehaviour
 
 		if (_origin2 != null)
 		{
-			GameObject projectile2 = (GameObject)Instantiate (_chargeShot ? _chargedProjectile : _projectile, _origin2.position, _origin2.rotation);
+			GameObject projectile2 = Instantiate (_chargeShot ? _chargedProjectile : _projectile, _origin2.position, _origin2.rotation);
 			Projectile proj2 = projectile2.GetComponent<Projectile>();
 			if (proj2 != null)
 				proj2.SetDirection (_origin2.up);
