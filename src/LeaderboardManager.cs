@@ -58,7 +58,7 @@ public class LeaderboardManager : MonoBehaviour
 
 	/// <summary>
 	/// The order matters: values 0 to 2 are the any-percent board and values 3 to 5 the 100-percent
-	/// board, and the "&lt;= 2" checks depend on it.
+	/// board, and the checks against FriendsAny depend on it.
 	/// </summary>
 	public enum LeaderboardType
 	{
@@ -73,17 +73,17 @@ public class LeaderboardManager : MonoBehaviour
 	public void UpdateScore(int time, LeaderboardType type)
 	{
 		// Uploads are silently dropped until the matching board's find callback has run.
-		if (((int) type <= 2 && !s_initializedAny) ||
-		    ((int) type > 2 && !s_initialized100))
+		if ((type <= LeaderboardType.FriendsAny && !s_initializedAny) ||
+		    (type > LeaderboardType.FriendsAny && !s_initialized100))
 			return;
 		
 		// KeepBest means Steam keeps the player's previous score if the new time does not beat it.
 		SteamAPICall_t handle = SteamUserStats.UploadLeaderboardScore(
-			(int) type <= 2 ? s_currentLeaderboardAny : s_currentLeaderboard100, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, time, null, 0);
+			type <= LeaderboardType.FriendsAny ? s_currentLeaderboardAny : s_currentLeaderboard100, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, time, null, 0);
 		
 		// Setting a CallResult again replaces any pending request on it, so only the latest upload
 		// per board reports back.
-		if ((int)type <= 2)
+		if (type <= LeaderboardType.FriendsAny)
 			m_uploadResultAny.Set (handle, OnLeaderboardUploadResult);
 		else
 			m_uploadResult100.Set (handle, OnLeaderboardUploadResult);
@@ -112,7 +112,7 @@ public class LeaderboardManager : MonoBehaviour
 	{
 		// This global request is what the Global types use; the switch below replaces it for the
 		// other types, so those make two download requests and only the later one gets a callback.
-		SteamAPICall_t handle = SteamUserStats.DownloadLeaderboardEntries((int) type <= 2 ? s_currentLeaderboardAny : s_currentLeaderboard100,
+		SteamAPICall_t handle = SteamUserStats.DownloadLeaderboardEntries(type <= LeaderboardType.FriendsAny ? s_currentLeaderboardAny : s_currentLeaderboard100,
 			ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, 1, entries);
 
 		switch (type)

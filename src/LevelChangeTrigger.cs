@@ -51,19 +51,19 @@ public class LevelChangeTrigger : PlayerTrigger
 			
 			// For cell (1,2) this gives x 17+14.5 = 31.5 and y -1+2+19 = 20.
 			GameManager.instance.QueueNewRoom(m_AdjacentLevelPiece, new Vector2(VERT_BASE_X +
-			                                                                    14.5f * _entryPosition.x,
+			                                                                    LevelManager.SCREEN_WIDTH * _entryPosition.x,
                                                                           VERT_BASE_Y +
-			                                                                    (_entryPosition.y == 0 ? 0 : 2.0f) +
-			                                                                    9.5f * _entryPosition.y), false, false, _entryPosition.y == 0);
+			                                                                    (_entryPosition.y == 0 ? 0 : VERT_OFFSET_Y) +
+			                                                                    LevelManager.SCREEN_HEIGHT * _entryPosition.y), false, false, _entryPosition.y == 0);
 		}
 		else
 		{
 			// For cell (1,0) this gives x 1.5+1+14.5 = 17 and y 7.5.
 			GameManager.instance.QueueNewRoom(m_AdjacentLevelPiece, new Vector2(BASE_X +
-				(_entryPosition.x == 0 ? 0 : 1.0f) +
-			                                                                    14.5f * _entryPosition.x,
+				(_entryPosition.x == 0 ? 0 : OFFSET_X) +
+			                                                                    LevelManager.SCREEN_WIDTH * _entryPosition.x,
 			                                                                    BASE_Y +
-			                                                                    9.5f * _entryPosition.y), false, false, false);
+			                                                                    LevelManager.SCREEN_HEIGHT * _entryPosition.y), false, false, false);
 		}
 	}
 }

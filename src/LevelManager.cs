@@ -20,7 +20,7 @@ public class LevelManager : MonoBehaviour
 	private Color _palette8;
 
 	/// <summary>
-	/// The same room size as the 14.5 and 9.5 used in LevelChangeTrigger.
+	/// The room size, which LevelChangeTrigger and CameraFollow also measure in.
 	/// </summary>
 	public const float SCREEN_WIDTH = 14.5f;
 	public const float SCREEN_HEIGHT = 9.5f;

@@ -7,7 +7,7 @@ public class LoadSaveMenuItem : MenuItem
 	{
 		// The chosen slot is saved before the scene reloads, because that reload discards the
 		// current state.
-		PlayerPrefs.SetInt ("save_slot", Settings.instance.tempSaveSlot);
+		PlayerPrefs.SetInt (GameManager.PREF_SAVE_SLOT, Settings.instance.tempSaveSlot);
 		SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
 	}
 }
