@@ -14,13 +14,10 @@ public abstract class World
 {
 	protected World()
 	{
-		Engine.Reset();
 		SteamAPI.Reset();
 		PlayerPrefs.DeleteAll();
 		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-		Engine.RegisterScene(0, Game.Build);
-		Game.Build();
-		Run(.5f);
+		Restart();
 	}
 
 	/// <summary>
