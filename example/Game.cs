@@ -139,8 +139,8 @@ public static class Game
 
 		Room1 = Room("Room1", 0, Zone.Starting);
 		Room2 = Room("Room2", 1, Zone.Mechanical);
-		Box(Add<LevelChangeTrigger>(Make("To Room2", Room1.transform, 14.25f, 4.75f), "m_AdjacentLevelPiece", Room2, "_entryPosition", new Vector2Int(1, 0)).gameObject, .5f, 9.5f, true);
-		Box(Add<LevelChangeTrigger>(Make("To Room1", Room2.transform, 14.75f, 4.75f), "m_AdjacentLevelPiece", Room1, "_absoluteEntryPosition", new Vector2(13, 2)).gameObject, .5f, 9.5f, true);
+		Box(Add<LevelChangeTrigger>(Make("To Room2", Room1.transform, 14.25f, 4.75f), "m_AdjacentLevelPiece", Room2, "_entryPosition", new Vector2Int(1, 0)).gameObject, .5f, LevelManager.SCREEN_HEIGHT, true);
+		Box(Add<LevelChangeTrigger>(Make("To Room1", Room2.transform, 14.75f, 4.75f), "m_AdjacentLevelPiece", Room1, "_absoluteEntryPosition", new Vector2(13, 2)).gameObject, .5f, LevelManager.SCREEN_HEIGHT, true);
 
 		var gm = Add<GameManager>(managers, "_registeredLevelPieces", new[] { Room1, Room2 }, "_startingPos", new Vector3(3, 2), "_player", Player.transform,
 			"_map", Map, "_mapMarker", MapMarker, "_mapDeathMarker", Make("Death Marker", managers.transform), "m_LoadScreenAnim", LoadScreen,
@@ -165,11 +165,11 @@ public static class Game
 		GameObject room = Engine.MakePrefab(new GameObject(name));
 		float left = cell * LevelManager.SCREEN_WIDTH;
 		Add<LevelManager>(room, "_palette1", new Color(cell, 0, 0));
-		Box(Make("Ground", room.transform, left + 7.25f, 0, GroundLayer), 14.5f, 1);
-		Box(Make("Wall", room.transform, left + (cell == 0 ? -.5f : 15f), 4.75f, GroundLayer), 1, 9.5f);
+		Box(Make("Ground", room.transform, left + 7.25f, 0, GroundLayer), LevelManager.SCREEN_WIDTH, 1);
+		Box(Make("Wall", room.transform, left + (cell == 0 ? -.5f : 15f), 4.75f, GroundLayer), 1, LevelManager.SCREEN_HEIGHT);
 		GameObject scene = Make("Scene", room.transform, left + 7.25f, 4.75f);
 		Add<SceneTrigger>(scene, "_mapPoxX", cell, "_zone", zone, "_mins", new Vector2Int(cell, 0), "_maxs", new Vector2Int(cell, 0));
-		Box(scene, 14.5f, 9.5f, true);
+		Box(scene, LevelManager.SCREEN_WIDTH, LevelManager.SCREEN_HEIGHT, true);
 		return room;
 	}
 
